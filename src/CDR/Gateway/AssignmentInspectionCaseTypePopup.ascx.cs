@@ -1,0 +1,46 @@
+using System;
+using System.Web;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
+using Welririx.Core;
+using Welririx.UI.Web.Events;
+
+namespace Welririx.CDR.CodeEnforcement
+{
+	public abstract class AssignmentInspectionCaseTypePopup : System.Web.UI.UserControl
+	{
+		protected GroupBox GroupBox1;
+		protected EditBox Editbox1;
+		protected EditBox Editbox2;
+		protected GridColumn gridColumn1;
+		protected GridColumn gcDescription;
+		protected SearchGridLayout SearchGridLayout1;
+		protected Grid gdSearch;
+
+		private void Page_Load(object sender, System.EventArgs e)
+		{
+		}
+
+		#region Web Form Designer generated code
+		override protected void OnInit(EventArgs e)
+		{
+			//
+			// CODEGEN: This call is required by the ASP.NET Web Form Designer.
+			//
+			InitializeComponent();
+			base.OnInit(e);
+		}
+		
+		/// <summary>
+		///		Required method for Designer support - do not modify
+		///		the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{    
+			this.Load += new System.EventHandler(this.Page_Load);
+		}
+		#endregion
+	}
+}
