@@ -279,7 +279,7 @@ namespace Welririx.CDR.CodeEnforcement
                         iSize = sMessage.IndexOf("|-|");
                         iCaseType = Converter.CastToInt(sMessage.Substring(0, iSize));
                         sGroup = sMessage.Substring(iSize + 3);
-                        res = oCaseAssignment.CheckAssignmentArea(iCaseType, 0, sGroup, sArea, out bUsed);
+                        res = oCaseAssignment.CheckAssignmentArea(iCaseType, 0, sGroup, sArea, ref bUsed);
                         if (res.IsSuccess)
                         {
                             if (bUsed)

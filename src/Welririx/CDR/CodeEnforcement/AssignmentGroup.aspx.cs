@@ -17,8 +17,8 @@ namespace Welririx.CDR.CodeEnforcement
         protected GridColumn gcGroup;
         protected GridColumn gcObjectModel;
         protected GridColumn gcProperties;
-        protected Button button1;
-        protected Button button2;
+        protected Welririx.UI.Web.Controls.Button button1;
+        protected Welririx.UI.Web.Controls.Button button2;
         protected GridColumn gcEffectiveDate;
         protected GridColumn gcExpireDate;
         protected Grid gdAssignmentGroup;
