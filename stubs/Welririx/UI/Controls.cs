@@ -186,6 +186,7 @@ namespace Welririx.UI.Web.Controls
 			List<string> aNames = Columns.ConvertAll(col => col.DisplayName);
 			Window.WebSession.Print("grid " + sID + ": " + string.Join(" | ", aNames.ToArray()));
 			state.Rows.Clear();
+			state.SelectedRows.Clear();
 			foreach (object oItem in items ?? new ArrayList())
 			{
 				GridState.GridRow row = state.NewRow((state.Rows.Count + 1).ToString());
