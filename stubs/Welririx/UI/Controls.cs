@@ -402,29 +402,14 @@ namespace Welririx.UI.Web.Controls
 		}
 	}
 
-	public class CmdNoMoreTreeNodes : Command
+	// A command on one node of a tree, shown as "WORD TREE NODE".
+	public abstract class TreeNodeCommand : Command
 	{
-		public CmdNoMoreTreeNodes(string sTree, string sNode)
-		{
-			TreeID = sTree;
-			NodeID = sNode;
-		}
+		private readonly string m_sWord;
 
-		public string TreeID { get; private set; }
-		public string NodeID { get; private set; }
-
-		public override Result Run(Context ctx)
+		protected TreeNodeCommand(string sWord, string sTree, string sNode)
 		{
-			ctx.WebSession.Print("nomore " + TreeID + " " + NodeID);
-			return Result.Success;
-		}
-	}
-
-	// Clears a node's children before they are added again.
-	public class CmdResetNode : Command
-	{
-		public CmdResetNode(string sTree, string sNode)
-		{
+			m_sWord = sWord;
 			TreeID = sTree;
 			NodeID = sNode;
 		}
@@ -435,8 +420,23 @@ namespace Welririx.UI.Web.Controls
 		public override Result Run(Context ctx)
 		{
 			((Tree)ctx.FindControl(TreeID)).ShowRoot();
-			ctx.WebSession.Print("reset " + TreeID + " " + NodeID);
+			ctx.WebSession.Print(m_sWord + " " + TreeID + " " + NodeID);
 			return Result.Success;
+		}
+	}
+
+	public class CmdNoMoreTreeNodes : TreeNodeCommand
+	{
+		public CmdNoMoreTreeNodes(string sTree, string sNode) : base("nomore", sTree, sNode)
+		{
+		}
+	}
+
+	// Clears a node's children before they are added again.
+	public class CmdResetNode : TreeNodeCommand
+	{
+		public CmdResetNode(string sTree, string sNode) : base("reset", sTree, sNode)
+		{
 		}
 	}
 }
