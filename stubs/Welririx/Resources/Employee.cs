@@ -18,14 +18,20 @@ namespace Welririx.Resources
 
 		public Result LoadByID()
 		{
-			DataTable table = Database.Query("SELECT Name, IsInspector FROM Employee WHERE EmployeeID = @p0", EmployeeID);
+			DataTable table = Database.Query("SELECT EmployeeID, Name, IsInspector FROM Employee WHERE EmployeeID = @p0", EmployeeID);
 			if (table.Rows.Count == 0)
 			{
 				return Result.NoDataFound;
 			}
-			Name = Converter.CastToString(table.Rows[0]["Name"]);
-			IsInspector = Convert.ToInt64(table.Rows[0]["IsInspector"]) != 0;
+			Fill(table.Rows[0]);
 			return Result.Success;
+		}
+
+		internal void Fill(DataRow row)
+		{
+			EmployeeID = Converter.CastToString(row["EmployeeID"]);
+			Name = Converter.CastToString(row["Name"]);
+			IsInspector = Convert.ToInt64(row["IsInspector"]) != 0;
 		}
 	}
 
@@ -40,9 +46,7 @@ namespace Welririx.Resources
 			foreach (DataRow row in table.Rows)
 			{
 				Employee emp = new Employee();
-				emp.EmployeeID = Converter.CastToString(row["EmployeeID"]);
-				emp.Name = Converter.CastToString(row["Name"]);
-				emp.IsInspector = Convert.ToInt64(row["IsInspector"]) != 0;
+				emp.Fill(row);
 				Add(emp);
 			}
 			return Count == 0 ? Result.NoDataFound : Result.Success;

@@ -93,16 +93,14 @@ namespace Welririx.CDR.CodeEnforcement
 			return Result.Success;
 		}
 
-		internal static CaseAssignmentGroup FromRow(DataRow row)
+		internal void Fill(DataRow row)
 		{
-			CaseAssignmentGroup group = new CaseAssignmentGroup();
-			group.AssignmentGroupKey = Converter.CastToInt(row["AssignmentGroupKey"]);
-			group.AssignmentGroup = Converter.CastToString(row["AssignmentGroup"]);
-			group.ObjectModel = Converter.CastToString(row["ObjectModel"]);
-			group.Properties = Converter.CastToString(row["Properties"]);
-			group.EffectiveDate = ToDate(row["EffectiveDate"]);
-			group.ExpireDate = ToDate(row["ExpireDate"]);
-			return group;
+			AssignmentGroupKey = Converter.CastToInt(row["AssignmentGroupKey"]);
+			AssignmentGroup = Converter.CastToString(row["AssignmentGroup"]);
+			ObjectModel = Converter.CastToString(row["ObjectModel"]);
+			Properties = Converter.CastToString(row["Properties"]);
+			EffectiveDate = ToDate(row["EffectiveDate"]);
+			ExpireDate = ToDate(row["ExpireDate"]);
 		}
 
 		private Result Fill(DataTable table)
@@ -111,13 +109,7 @@ namespace Welririx.CDR.CodeEnforcement
 			{
 				return Result.NoDataFound;
 			}
-			CaseAssignmentGroup group = FromRow(table.Rows[0]);
-			AssignmentGroupKey = group.AssignmentGroupKey;
-			AssignmentGroup = group.AssignmentGroup;
-			ObjectModel = group.ObjectModel;
-			Properties = group.Properties;
-			EffectiveDate = group.EffectiveDate;
-			ExpireDate = group.ExpireDate;
+			Fill(table.Rows[0]);
 			return Result.Success;
 		}
 
@@ -137,7 +129,12 @@ namespace Welririx.CDR.CodeEnforcement
 	{
 		public override Result Load()
 		{
-			return Fill(Database.Query("SELECT * FROM CaseAssignmentGroup ORDER BY AssignmentGroupKey"), CaseAssignmentGroup.FromRow);
+			return Fill(Database.Query("SELECT * FROM CaseAssignmentGroup ORDER BY AssignmentGroupKey"), row =>
+			{
+				CaseAssignmentGroup group = new CaseAssignmentGroup();
+				group.Fill(row);
+				return group;
+			});
 		}
 
 		public Result LoadAssignmentGroupCollection()

@@ -32,9 +32,16 @@ namespace Welririx.CDR.CodeEnforcement
 			{
 				return Result.NoDataFound;
 			}
-			((ICaseType)this).CaseType = Converter.CastToString(table.Rows[0][1]);
-			Description = Converter.CastToString(table.Rows[0][2]);
+			Fill(table.Rows[0]);
 			return Result.Success;
+		}
+
+		// A row of CaseTypeKey, CaseType, Description.
+		internal void Fill(DataRow row)
+		{
+			CaseTypeKey = Converter.CastToInt(row[0]);
+			((ICaseType)this).CaseType = Converter.CastToString(row[1]);
+			Description = Converter.CastToString(row[2]);
 		}
 	}
 
@@ -50,10 +57,8 @@ namespace Welririx.CDR.CodeEnforcement
 			return Fill(Database.Query("SELECT CaseTypeKey, CaseType, Description FROM CaseType WHERE @p0 = 0 OR CaseTypeCategory = @p0 ORDER BY CaseType", CaseTypeCategory),
 				row =>
 				{
-					ICaseType caseType = new CaseType();
-					caseType.CaseTypeKey = Converter.CastToInt(row[0]);
-					caseType.CaseType = Converter.CastToString(row[1]);
-					caseType.Description = Converter.CastToString(row[2]);
+					CaseType caseType = new CaseType();
+					caseType.Fill(row);
 					return caseType;
 				});
 		}
