@@ -127,16 +127,17 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		public void GetAssignmentsReplaceDeletesTheDestinationsAssignmentsFirst()
 		{
 			Session.Expand("trCaseTypeTree", "REVW_100_10");
-			Session.Select("trCaseTypeTree", "AGRP_District_100_10");
-			Session.Add("gdAssignmentList", "gcInspector=E100", "gcAssignmentArea=Hills");
-			Session.Menu("trCaseTypeTree", "AGRP_District_100_10", "Get Assignments");
+			ViewDefaultGroup();
+			Session.Menu("trCaseTypeTree", "AGRP_Default_100_10", "Get Assignments");
 			Assert.Contains("modal HasInspectionAssignments.aspx \"Assignments Exist\"", Shown());
 			Session.Click("button1");
 			Session.Expand("trApplicationTypeTree", "INSP_101_10@N");
 			Assert.Contains("node trApplicationTypeTree INSP_101_10@N AGRP_District_101_10@N@Y \"District\" page", Shown());
 			Session.Select("trApplicationTypeTree", "AGRP_District_101_10@N@Y");
 			Session.Click("mcOK");
-			Assert.Equal(new[] { "grid " + m_GRID + ": Assignment Key | Assignment Group | Inspector | Assignment Area", "4: 4 | District | E300 | East" }, Shown().GetRange(2, 2));
+			Assert.Equal(new[] { "grid " + m_GRID + ": Assignment Key | Assignment Group | Inspector | Assignment Area", "4: 4 | Default | E300 | East" }, Shown().GetRange(2, 2));
+			Session.Select("trCaseTypeTree", "AGRP_District_100_10");
+			Assert.Contains("(no rows)", Shown());
 		}
 
 		[Fact]

@@ -473,7 +473,7 @@ namespace Welririx.CDR.CodeEnforcement {
 											string sCurrAG = "" ;
 											bAssignGrpChange = false;
 											if( sDestAssignGroupName.Length > 0 ) {
-												sCurrAG = sDestAssignGroupName;
+												sCurrAG = sSrcAssignGroupName;
 											}
 											else {
 												sCurrAG = srcCaAssign.AssignmentGroup.AssignmentGroup;
