@@ -26,7 +26,9 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Session.Add("gdAssignmentGroup", "gcGroup=Weekend", "gcEffectiveDate=2024-05-01");
 			Assert.Equal("5: 5 | Weekend |  |  | 2024-05-01 | ", Shown()[5]);
 			Session.Add("gdAssignmentGroup", "gcGroup=District");
-			Assert.Equal(new[] { "invalid gdAssignmentGroup!gcGroup \"The assignment group name already exists.\"" }, Shown());
+			Session.Add("gdAssignmentGroup", "gcGroup=Holiday", "/", "gcGroup=Default");
+			Assert.Equal(new[] { "invalid gdAssignmentGroup!gcGroup \"The assignment group name already exists.\"",
+				"invalid gdAssignmentGroup!gcGroup \"The assignment group name already exists.\"" }, Shown());
 		}
 
 		[Fact]
@@ -37,7 +39,9 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.Equal("3: 3 | Old |  | Address.City | 2010-01-01 | 2015-01-01", Shown()[3]);
 			Session.Update("gdAssignmentGroup", "3", "gcGroup=Future");
 			Session.Update("gdAssignmentGroup", "1", "gcExpireDate=2030-01-01");
+			Session.Update("gdAssignmentGroup", "3", "gcGroup=Older", "/", "1", "gcExpireDate=2030-01-01");
 			Assert.Equal(new[] { "invalid gdAssignmentGroup!gcGroup \"The assignment group name already exists.\"",
+				"invalid gdAssignmentGroup!gcGroup \"The assignment group has been used in the assignment record.\"",
 				"invalid gdAssignmentGroup!gcGroup \"The assignment group has been used in the assignment record.\"" }, Shown());
 		}
 
@@ -46,6 +50,8 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 		{
 			Shown();
 			Session.Delete("gdAssignmentGroup", "1");
+			Assert.Equal("message \"The assignment group has been used in the assignment record.\"", Shown()[5]);
+			Session.Delete("gdAssignmentGroup", "4", "1");
 			Assert.Equal("message \"The assignment group has been used in the assignment record.\"", Shown()[5]);
 			Session.Delete("gdAssignmentGroup", "4");
 			Assert.Equal(new[] { m_HEADER, "1: 1 | Default | Welririx.CDR.CodeEnforcement.Case |  |  | ", "2: 2 | District |  |  | 2020-01-01 | ",

@@ -1,3 +1,4 @@
+using Welririx.Core.Data;
 using Xunit;
 
 namespace Welririx.CDR.CodeEnforcement.Tests
@@ -76,6 +77,18 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Session.Add("gdAssignmentList", "gcInspector=E999", "gcAssignmentArea=West");
 			Session.Add("gdAssignmentList", "gcInspector=E900", "gcAssignmentArea=West");
 			Assert.Equal(new[] { "invalid " + m_GRID + "!gcInspector \"Invalid Inspector ID\"", "invalid " + m_GRID + "!gcInspector \"Invalid Inspector ID\"" }, Shown());
+			// a group renamed in the Assignment Groups screen after the tree showed it
+			Session.Open("Welririx.CDR.CodeEnforcement.AssignmentGroupApplet");
+			Session.Add("gdAssignmentGroup", "gcGroup=Weekend");
+			Session.Close();
+			Session.Expand("trCaseTypeTree", "REVW_100_10");
+			Session.Select("trCaseTypeTree", "AGRP_Weekend_100_10");
+			Session.Open("Welririx.CDR.CodeEnforcement.AssignmentGroupApplet");
+			Session.Update("gdAssignmentGroup", "5", "gcGroup=Holiday");
+			Session.Close();
+			Shown();
+			Session.Add("gdAssignmentList", "gcInspector=E300", "gcAssignmentArea=West");
+			Assert.Equal(new[] { "result Error 100 \"No assignment group Weekend\"" }, Shown());
 		}
 
 		[Fact]
@@ -121,6 +134,19 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.Equal(new[] { "close GetAssignedInspectors.aspx", "swap uccTypes InspectionAssignmentBlank.ascx" }, Shown());
 			Session.Select("trCaseTypeTree", "AGRP_Default_102_11");
 			Assert.Equal(new[] { "4: 4 | Default | E100 | North", "5: 5 | Default | E200 | South" }, Shown().GetRange(2, 2));
+			// a copy that fails is reported, though a later one is copied
+			Database.Execute("UPDATE CaseAssignment SET AssignmentGroupKey = 9 WHERE AssignmentKey = 1");
+			Session.Expand("trCaseTypeTree", "TYPE_10");
+			Session.Menu("trCaseTypeTree", "REVW_101_10", "Get Assignments");
+			Session.Click("mcAdd");
+			Session.Expand("trApplicationTypeTree", "TYPE_10");
+			Session.Select("trApplicationTypeTree", "INSP_100_10@Y");
+			Shown();
+			Session.Click("mcOK");
+			Assert.Equal(new[] { "result Error 100 \"No assignment group \"" }, Shown());
+			Session.Close();
+			Session.Select("trCaseTypeTree", "AGRP_Default_101_10");
+			Assert.Contains("6: 6 | Default | E200 | South", Shown());
 		}
 
 		[Fact]
@@ -132,8 +158,8 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Assert.Contains("modal HasInspectionAssignments.aspx \"Assignments Exist\"", Shown());
 			Session.Click("button1");
 			Session.Expand("trApplicationTypeTree", "INSP_101_10@N");
-			Assert.Contains("node trApplicationTypeTree INSP_101_10@N AGRP_District_101_10@N@Y \"District\" page", Shown());
-			Session.Select("trApplicationTypeTree", "AGRP_District_101_10@N@Y");
+			Assert.Contains("node trApplicationTypeTree INSP_101_10@N AGRP_District_101_10@Y \"District\" page", Shown());
+			Session.Select("trApplicationTypeTree", "AGRP_District_101_10@Y");
 			Session.Click("mcOK");
 			Assert.Equal(new[] { "grid " + m_GRID + ": Assignment Key | Assignment Group | Inspector | Assignment Area", "4: 4 | Default | E300 | East" }, Shown().GetRange(2, 2));
 			Session.Select("trCaseTypeTree", "AGRP_District_100_10");
@@ -154,7 +180,7 @@ namespace Welririx.CDR.CodeEnforcement.Tests
 			Session.Menu("trCaseTypeTree", "AGRP_Default_101_10", "Get Assignments");
 			Session.Click("mcAdd");
 			Shown();
-			Session.Select("trApplicationTypeTree", "AGRP_Default_100_10@N@Y");
+			Session.Select("trApplicationTypeTree", "AGRP_Default_100_10@Y");
 			Session.Click("mcOK");
 			Assert.Equal(new[] { "4: 4 | Default | E300 | North", "5: 5 | Default | E200 | South" }, Shown().GetRange(3, 2));
 		}

@@ -106,7 +106,7 @@ namespace WelririxHost
 						session.Update(aRest[0], aRest[1], aWords.GetRange(3, aWords.Count - 3).ToArray());
 						break;
 					case "delete":
-						session.Delete(aRest[0], aRest[1]);
+						session.Delete(aRest[0], aAfterTwo);
 						break;
 					case "close":
 						session.Close();

@@ -144,34 +144,43 @@ namespace Welririx.Web
 			state.SelectedKey = aKeys.Length > 0 ? aKeys[0] : null;
 		}
 
-		// Adds a row: COLUMN=VALUE pairs, the other cells "".
+		// Adds rows in one post: COLUMN=VALUE pairs, the other cells ""; a "/" starts the next row.
 		public void Add(string sGrid, params string[] aCells)
 		{
 			GridState state = GridOf(sGrid);
-			GridState.GridRow row = state.NewRow("");
-			SetCells(row, aCells);
-			state.AddedRows.Add(row);
+			foreach (List<string> aRow in Rows(aCells))
+			{
+				GridState.GridRow row = state.NewRow("");
+				SetCells(row, aRow);
+				state.AddedRows.Add(row);
+			}
 			PostGrid(state);
 		}
 
+		// Updates rows in one post: KEY COLUMN=VALUE ...; a "/" starts the next row.
 		public void Update(string sGrid, string sKey, params string[] aCells)
 		{
 			GridState state = GridOf(sGrid);
-			GridState.GridRow shown = state.Rows.Find(r => r.Key == sKey);
-			GridState.GridRow row = state.NewRow(sKey);
-			for (int i = 0; shown != null && i < row.Cells.Count; i++)
+			List<string> aWords = new List<string>(aCells);
+			aWords.Insert(0, sKey);
+			foreach (List<string> aRow in Rows(aWords.ToArray()))
 			{
-				row.Cells[i].Value = shown.Cells[i].Value;
+				GridState.GridRow shown = state.Rows.Find(r => r.Key == aRow[0]);
+				GridState.GridRow row = state.NewRow(aRow[0]);
+				for (int i = 0; shown != null && i < row.Cells.Count; i++)
+				{
+					row.Cells[i].Value = shown.Cells[i].Value;
+				}
+				SetCells(row, aRow.GetRange(1, aRow.Count - 1));
+				state.UpdatedRows.Add(row);
 			}
-			SetCells(row, aCells);
-			state.UpdatedRows.Add(row);
 			PostGrid(state);
 		}
 
-		public void Delete(string sGrid, string sKey)
+		public void Delete(string sGrid, params string[] aKeys)
 		{
 			GridState state = GridOf(sGrid);
-			state.DeletedKeys.Add(sKey);
+			state.DeletedKeys.AddRange(aKeys);
 			PostGrid(state);
 		}
 
@@ -442,7 +451,25 @@ namespace Welririx.Web
 			return state;
 		}
 
-		private static void SetCells(GridState.GridRow row, string[] aCells)
+		// The words of a grid post split into rows at each "/".
+		private static List<List<string>> Rows(string[] aWords)
+		{
+			List<List<string>> aRows = new List<List<string>> { new List<string>() };
+			foreach (string sWord in aWords)
+			{
+				if (sWord == "/")
+				{
+					aRows.Add(new List<string>());
+				}
+				else
+				{
+					aRows[aRows.Count - 1].Add(sWord);
+				}
+			}
+			return aRows;
+		}
+
+		private static void SetCells(GridState.GridRow row, List<string> aCells)
 		{
 			foreach (string sCell in aCells)
 			{

@@ -75,12 +75,12 @@ namespace Welririx.CDR.CodeEnforcement
 				string sTypeName =GetNodeType( oTreeState.ActionNodeId);
 				Type oTypeToPopulate = null;
 				res = GetObjectType(sTypeName, out oTypeToPopulate);
-				if (TypeIsPrimitive(oTypeToPopulate))
+				if (res.IsSuccess && TypeIsPrimitive(oTypeToPopulate))
 				{
 					string sBinding = GetNodeName(oTreeState.ActionNodeId);
 					res = CloseModalView(true, sBinding);
 				}
-				else
+				else if (res.IsSuccess)
 					OpenMessageBox("Only the primitive type of property is valid selection.");
 			}
 			return res;
@@ -190,7 +190,7 @@ namespace Welririx.CDR.CodeEnforcement
 						
 			foreach (PropertyInfo pi in pis)
 			{
-				if ("TableName|SystemLicense|SystemFlags|MonikerName|ModuleName|AssemblyName|ClassName|ComponentName|IsLoaded|IsDirty|AutoLoad|Children|PrimaryTableName|Row|IsCheckedOut|PrimaryKey|ProcessCollectionsRecursively|Undefined|Password|Item|Data".IndexOf(pi.Name) == -1)
+				if ("|TableName|SystemLicense|SystemFlags|MonikerName|ModuleName|AssemblyName|ClassName|ComponentName|IsLoaded|IsDirty|AutoLoad|Children|PrimaryTableName|Row|IsCheckedOut|PrimaryKey|ProcessCollectionsRecursively|Undefined|Password|Item|Data|".IndexOf("|" + pi.Name + "|") == -1)
 				{
 					if (!items.Contains(pi.Name))
 					{

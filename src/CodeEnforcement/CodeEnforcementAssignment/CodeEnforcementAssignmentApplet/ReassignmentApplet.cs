@@ -285,12 +285,14 @@ namespace Welririx.CDR.CodeEnforcement
                             if (bUsed)
                                 break;
                         }
+                        else
+                            break;
                     }
-                    if (!bUsed)
+                    if (res.IsSuccess && !bUsed)
                     {
                         res = CloseModalView("UpdateCaseAssignment", sArea);
                     }
-                    else
+                    else if (bUsed)
                     {
                         string sMessage2 = "The assignment area has been assigned to another record.";
                         OpenMessageBox(sMessage2);

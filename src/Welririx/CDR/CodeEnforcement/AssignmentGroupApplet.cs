@@ -192,16 +192,18 @@ namespace Welririx.CDR.CodeEnforcement
             {
                 string strGrouptName = string.Empty;
                 IEnumerator aEnum = grid.AddedRows.GetEnumerator();
-                aEnum.MoveNext();
-                GridState.GridRow aRow = (GridState.GridRow)aEnum.Current;
-                strGrouptName = aRow.Cells["gcGroup"].Value.ToString();
-
 
                 // Instantiate component to check duplicate
                 ICaseAssignmentGroup assgnCompGrp = (ICaseAssignmentGroup)NewComponent(m_Moniker_AssignmentGroup, CurrentUser);
                 if (assgnCompGrp != null)
                 {
-                    res = assgnCompGrp.CheckAssignmentGroupExist(strGrouptName, ref bGroupNameExist);
+                    // Check each added row's name
+                    while ((res.IsSuccess) && (!bGroupNameExist) && aEnum.MoveNext())
+                    {
+                        GridState.GridRow aRow = (GridState.GridRow)aEnum.Current;
+                        strGrouptName = aRow.Cells["gcGroup"].Value.ToString();
+                        res = assgnCompGrp.CheckAssignmentGroupExist(strGrouptName, ref bGroupNameExist);
+                    }
                     if (res.IsSuccess)
                     {
                         if (bGroupNameExist)
@@ -236,30 +238,33 @@ namespace Welririx.CDR.CodeEnforcement
                 int nKey = 0;
                 string strGrouptName = string.Empty;
                 IEnumerator aEnum = grid.UpdatedRows.GetEnumerator();
-                aEnum.MoveNext();
-                GridState.GridRow aRow = (GridState.GridRow)aEnum.Current;
-                nKey = Converter.CastToInt(aRow.Cells["gcAGKey"].Value.ToString());
-                strGrouptName = aRow.Cells["gcGroup"].Value.ToString();
-
-                // Instantiate component to load data
-                ICaseAssignmentGroup assgnCompGrp = (ICaseAssignmentGroup)NewComponent(m_Moniker_AssignmentGroup, CurrentUser);
-                if (assgnCompGrp != null)
+                // Check each updated row
+                while ((res.IsSuccess) && (!bGroupNameExist) && (!bUsed) && aEnum.MoveNext())
                 {
-                    assgnCompGrp.AssignmentGroupKey = nKey;
-                    res = assgnCompGrp.LoadByKey();
-                }
+                    GridState.GridRow aRow = (GridState.GridRow)aEnum.Current;
+                    nKey = Converter.CastToInt(aRow.Cells["gcAGKey"].Value.ToString());
+                    strGrouptName = aRow.Cells["gcGroup"].Value.ToString();
 
-                if ((res.IsSuccess) && (res.Code != Result.NoDataFound.Code))
-                {
-                    ICaseAssignment assgnComp = (ICaseAssignment)NewComponent(m_Moniker_Assignment, CurrentUser);
-                    if (assgnComp != null)
+                    // Instantiate component to load data
+                    ICaseAssignmentGroup assgnCompGrp = (ICaseAssignmentGroup)NewComponent(m_Moniker_AssignmentGroup, CurrentUser);
+                    if (assgnCompGrp != null)
                     {
-                        // If update the assignment group name
-                        if (assgnCompGrp.AssignmentGroup != strGrouptName)
-                            res = assgnCompGrp.CheckAssignmentGroupExist(strGrouptName, ref bGroupNameExist);
-                        // Check if used in the case assignment table
-                        if ((res.IsSuccess) && (!bGroupNameExist))
-                            res = assgnComp.CheckAssignmentGroupInUsed(assgnCompGrp.AssignmentGroupKey, ref bUsed);
+                        assgnCompGrp.AssignmentGroupKey = nKey;
+                        res = assgnCompGrp.LoadByKey();
+                    }
+
+                    if ((res.IsSuccess) && (res.Code != Result.NoDataFound.Code))
+                    {
+                        ICaseAssignment assgnComp = (ICaseAssignment)NewComponent(m_Moniker_Assignment, CurrentUser);
+                        if (assgnComp != null)
+                        {
+                            // If update the assignment group name
+                            if (assgnCompGrp.AssignmentGroup != strGrouptName)
+                                res = assgnCompGrp.CheckAssignmentGroupExist(strGrouptName, ref bGroupNameExist);
+                            // Check if used in the case assignment table
+                            if ((res.IsSuccess) && (!bGroupNameExist))
+                                res = assgnComp.CheckAssignmentGroupInUsed(assgnCompGrp.AssignmentGroupKey, ref bUsed);
+                        }
                     }
                 }
 
@@ -315,8 +320,10 @@ namespace Welririx.CDR.CodeEnforcement
                     ICaseAssignment assgnComp = (ICaseAssignment)NewComponent(m_Moniker_Assignment, CurrentUser);
                     if (assgnComp != null)
                     {
-                        // Check if used in the case assignment table
+                        // Check if any chosen group is used in the case assignment table
                         res = assgnComp.CheckAssignmentGroupInUsed(assgnCompGrp.AssignmentGroupKey, ref bUsed);
+                        for (int i = 1; (res.IsSuccess) && (!bUsed) && (i < grid.DeletedKeys.Count); i++)
+                            res = assgnComp.CheckAssignmentGroupInUsed(Converter.CastToInt(grid.DeletedKeys[i].ToString()), ref bUsed);
                     }
 
                     if (res.IsSuccess)

@@ -305,7 +305,7 @@ namespace Welririx.CDR.CodeEnforcement
 				{
 					res = SaveAssignment(false);
 				}
-				else
+				else if (bAreaAssigned)
 				{
 					string strMessage = "This assignment area has been assigned to another inspector.";
 					SetValidationMessage(GetGridName(m_ASSIGNMENT_GRID_ID)+"!gcInspector",strMessage);
@@ -350,7 +350,7 @@ namespace Welririx.CDR.CodeEnforcement
 				{
 					res = SaveAssignment(true);
 				}
-				else
+				else if (bAreaAssigned)
 				{
 					string strMessage = "This assignment area has been assigned to another inspector.";
 					SetValidationMessage(GetGridName(m_ASSIGNMENT_GRID_ID)+"!gcInspector",strMessage);

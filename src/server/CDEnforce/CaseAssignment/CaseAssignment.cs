@@ -79,18 +79,35 @@ namespace Welririx.CDR.CodeEnforcement
 
 		public Result AddCaseAssignment()
 		{
-			AssignmentGroup.Load();
-			AssignmentKey = (int)Database.Insert("INSERT INTO CaseAssignment (CaseType, CaseInspTypeKey, AssignmentGroupKey, Inspector, AssignmentArea) VALUES (@p0, @p1, @p2, @p3, @p4)",
-				CaseType.CaseTypeKey, InspectionType.CaseInspTypeKey, AssignmentGroup.AssignmentGroupKey, Inspector.EmployeeID, AssignmentArea);
-			return Result.Success;
+			Result res = LoadAssignmentGroup();
+			if (res.IsSuccess)
+			{
+				AssignmentKey = (int)Database.Insert("INSERT INTO CaseAssignment (CaseType, CaseInspTypeKey, AssignmentGroupKey, Inspector, AssignmentArea) VALUES (@p0, @p1, @p2, @p3, @p4)",
+					CaseType.CaseTypeKey, InspectionType.CaseInspTypeKey, AssignmentGroup.AssignmentGroupKey, Inspector.EmployeeID, AssignmentArea);
+			}
+			return res;
 		}
 
 		public Result UpdateCaseAssignment()
 		{
-			AssignmentGroup.Load();
-			Database.Execute("UPDATE CaseAssignment SET CaseType = @p0, CaseInspTypeKey = @p1, AssignmentGroupKey = @p2, Inspector = @p3, AssignmentArea = @p4 WHERE AssignmentKey = @p5",
-				CaseType.CaseTypeKey, InspectionType.CaseInspTypeKey, AssignmentGroup.AssignmentGroupKey, Inspector.EmployeeID, AssignmentArea, AssignmentKey);
-			return Result.Success;
+			Result res = LoadAssignmentGroup();
+			if (res.IsSuccess)
+			{
+				Database.Execute("UPDATE CaseAssignment SET CaseType = @p0, CaseInspTypeKey = @p1, AssignmentGroupKey = @p2, Inspector = @p3, AssignmentArea = @p4 WHERE AssignmentKey = @p5",
+					CaseType.CaseTypeKey, InspectionType.CaseInspTypeKey, AssignmentGroup.AssignmentGroupKey, Inspector.EmployeeID, AssignmentArea, AssignmentKey);
+			}
+			return res;
+		}
+
+		// Looks the group's key up by its name; a name of no group fails the add or update.
+		private Result LoadAssignmentGroup()
+		{
+			Result res = AssignmentGroup.Load();
+			if (res.IsNoDataFound)
+			{
+				res = new Result(res.Code, ResultSeverity.Error, "No assignment group " + AssignmentGroup.AssignmentGroup);
+			}
+			return res;
 		}
 
 		public Result DeleteCaseAssignment()

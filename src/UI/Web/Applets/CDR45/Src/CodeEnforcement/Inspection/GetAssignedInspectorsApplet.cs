@@ -330,7 +330,7 @@ namespace Welririx.CDR.CodeEnforcement {
 								string sAssignGroup = assignGrp.AssignmentGroup;
 
 								// craft the nodeID using Assign Group
-								//sInspectionTypeNodeId has the format INSP_InspTypeKey_CaseTypeKey
+								//sInspectionTypeNodeId has the format INSP_InspTypeKey_CaseTypeKey@Y (or @N)
 								//however, the CaseTypeKey might not be relevant to the case assignments,
 								//which is why we have an AssignmentGroup, but we need it in the sNodeID
 								//so we can select the CaseTypeKey that we need if we have to expand the tree.
@@ -339,7 +339,7 @@ namespace Welririx.CDR.CodeEnforcement {
 								int nInspTypeKey = (int)GetStateValue(m_INSPTYPEKEY);
 								string sAssignGrpName = GetStateValue( m_ASSIGNGROUP ).ToString();
 								string sOldAssignGrp = sInspectionTypeNodeId.Substring(5, ( nPos2 - nPos1 - 1 ) );
-								string sCaseTypeKey = sInspectionTypeNodeId.Substring( nPos2 + 1 ) ;
+								string sCaseTypeKey = sInspectionTypeNodeId.Substring( nPos2 + 1 ).Split( '@' )[0] ;
 								string nodeID = "AGRP_" + sAssignGroup + "_" + sOldAssignGrp + "_" + sCaseTypeKey;
 								// get the Inspection type key from the Node Id
 								bool bDisableThisGroup = ( bCanAddNode && ( ( sOldAssignGrp != nInspTypeKey.ToString() ) || ( sAssignGrpName != sAssignGroup ) ) ) ;
@@ -467,6 +467,7 @@ namespace Welririx.CDR.CodeEnforcement {
 									}
 									
 									if( res.IsSuccess ) {
+										Result resCopy = Result.Success ;
 										// transfer data from select col to new collection being added to destination
 										foreach( ICaseAssignment srcCaAssign in colSrcCaAssigns ) {
 											newCaAssign.ClearAll();
@@ -503,7 +504,10 @@ namespace Welririx.CDR.CodeEnforcement {
 													"Error copying assignments"
 												);
 											}
+											// keep the first failure: the copies after it must not hide it
+											resCopy += res ;
 										}
+										res = resCopy ;
 									}
 									else if (newCaAssign == null)  {
 										res = new Result(
