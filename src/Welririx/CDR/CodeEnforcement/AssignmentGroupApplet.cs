@@ -321,8 +321,7 @@ namespace Welririx.CDR.CodeEnforcement
                     if (assgnComp != null)
                     {
                         // Check if any chosen group is used in the case assignment table
-                        res = assgnComp.CheckAssignmentGroupInUsed(assgnCompGrp.AssignmentGroupKey, ref bUsed);
-                        for (int i = 1; (res.IsSuccess) && (!bUsed) && (i < grid.DeletedKeys.Count); i++)
+                        for (int i = 0; (res.IsSuccess) && (!bUsed) && (i < grid.DeletedKeys.Count); i++)
                             res = assgnComp.CheckAssignmentGroupInUsed(Converter.CastToInt(grid.DeletedKeys[i].ToString()), ref bUsed);
                     }
 
