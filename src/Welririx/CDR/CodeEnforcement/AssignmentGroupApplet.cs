@@ -190,7 +190,7 @@ namespace Welririx.CDR.CodeEnforcement
             bool bGroupNameExist = false;
             try
             {
-                string strGrouptName = string.Empty;
+                string strGroupName = string.Empty;
                 IEnumerator aEnum = grid.AddedRows.GetEnumerator();
 
                 // Instantiate component to check duplicate
@@ -201,8 +201,8 @@ namespace Welririx.CDR.CodeEnforcement
                     while ((res.IsSuccess) && (!bGroupNameExist) && aEnum.MoveNext())
                     {
                         GridState.GridRow aRow = (GridState.GridRow)aEnum.Current;
-                        strGrouptName = aRow.Cells["gcGroup"].Value.ToString();
-                        res = assgnCompGrp.CheckAssignmentGroupExist(strGrouptName, ref bGroupNameExist);
+                        strGroupName = aRow.Cells["gcGroup"].Value.ToString();
+                        res = assgnCompGrp.CheckAssignmentGroupExist(strGroupName, ref bGroupNameExist);
                     }
                     if (res.IsSuccess)
                     {
@@ -236,14 +236,14 @@ namespace Welririx.CDR.CodeEnforcement
             try
             {
                 int nKey = 0;
-                string strGrouptName = string.Empty;
+                string strGroupName = string.Empty;
                 IEnumerator aEnum = grid.UpdatedRows.GetEnumerator();
                 // Check each updated row
                 while ((res.IsSuccess) && (!bGroupNameExist) && (!bUsed) && aEnum.MoveNext())
                 {
                     GridState.GridRow aRow = (GridState.GridRow)aEnum.Current;
                     nKey = Converter.CastToInt(aRow.Cells["gcAGKey"].Value.ToString());
-                    strGrouptName = aRow.Cells["gcGroup"].Value.ToString();
+                    strGroupName = aRow.Cells["gcGroup"].Value.ToString();
 
                     // Instantiate component to load data
                     ICaseAssignmentGroup assgnCompGrp = (ICaseAssignmentGroup)NewComponent(m_Moniker_AssignmentGroup, CurrentUser);
@@ -259,8 +259,8 @@ namespace Welririx.CDR.CodeEnforcement
                         if (assgnComp != null)
                         {
                             // If update the assignment group name
-                            if (assgnCompGrp.AssignmentGroup != strGrouptName)
-                                res = assgnCompGrp.CheckAssignmentGroupExist(strGrouptName, ref bGroupNameExist);
+                            if (assgnCompGrp.AssignmentGroup != strGroupName)
+                                res = assgnCompGrp.CheckAssignmentGroupExist(strGroupName, ref bGroupNameExist);
                             // Check if used in the case assignment table
                             if ((res.IsSuccess) && (!bGroupNameExist))
                                 res = assgnComp.CheckAssignmentGroupInUsed(assgnCompGrp.AssignmentGroupKey, ref bUsed);
