@@ -404,23 +404,23 @@ namespace Welririx.CDR.CodeEnforcement {
 							ICaseAssignmentCollection colSrcCaAssigns = (ICaseAssignmentCollection)ServerApplication.NewComponent("Welririx.CDR.CodeEnforcement.CaseAssignmentCollection", null, CurrentUser);
 							ICaseAssignmentGroup assignGrp = (ICaseAssignmentGroup)ServerApplication.NewComponent("Welririx.CDR.CodeEnforcement.CaseAssignmentGroup", null, CurrentUser);
 							if( colSrcCaAssigns != null && assignGrp != null && newCaAssign != null ) {
-								int nDesttInspTypeKey = (int)GetStateValue( m_INSPTYPEKEY );
+								int nDestInspTypeKey = (int)GetStateValue( m_INSPTYPEKEY );
 
 								// get src insp type key from view state
 								int nSrcInspTypeKey = 0 ;
-								// get src assign group from view state
-								string sSrcAssignGroupName = GetStateValue( m_ASSIGNGROUP ).ToString();
-								string sDestAssignGroupName = "";
+								// get dest assign group from view state
+								string sDestAssignGroupName = GetStateValue( m_ASSIGNGROUP ).ToString();
+								string sSrcAssignGroupName = "";
 								if( GetStateValue( m_SEL_INSPTYPEKEY ) != null ) {
 									nSrcInspTypeKey = (int)GetStateValue( m_SEL_INSPTYPEKEY );
 								}
 								if( GetStateValue( m_SEL_ASSIGNGROUP ) != null ) {
-									sDestAssignGroupName = GetStateValue( m_SEL_ASSIGNGROUP ).ToString();                      
+									sSrcAssignGroupName = GetStateValue( m_SEL_ASSIGNGROUP ).ToString();                      
 								}
 								if( DuplicateAction == DuplicateType.REPLACE ) {
-									colSrcCaAssigns.InspectionType = nDesttInspTypeKey;
-									if( sSrcAssignGroupName.Length > 0 ) {
-										assignGrp.AssignmentGroup = sSrcAssignGroupName;
+									colSrcCaAssigns.InspectionType = nDestInspTypeKey;
+									if( sDestAssignGroupName.Length > 0 ) {
+										assignGrp.AssignmentGroup = sDestAssignGroupName;
 										res = assignGrp.LoadByID();
 										if( res.IsSuccess ) {
 											colSrcCaAssigns.AssignmentGroup = assignGrp.AssignmentGroupKey;
@@ -451,11 +451,11 @@ namespace Welririx.CDR.CodeEnforcement {
 									colSrcCaAssigns.ClearAll();
 									
 									colSrcCaAssigns.InspectionType = nSrcInspTypeKey;
-									if( sDestAssignGroupName.Length > 0 ) {
+									if( sSrcAssignGroupName.Length > 0 ) {
 										
 										assignGrp.ClearAll();
 										
-										assignGrp.AssignmentGroup = sDestAssignGroupName;
+										assignGrp.AssignmentGroup = sSrcAssignGroupName;
 										res = assignGrp.LoadByID();
 										if( res.IsSuccess ) {
 											colSrcCaAssigns.AssignmentGroup = assignGrp.AssignmentGroupKey;
@@ -473,20 +473,20 @@ namespace Welririx.CDR.CodeEnforcement {
 											newCaAssign.ClearAll();
 											string sCurrAG = "" ;
 											bAssignGrpChange = false;
-											if( sDestAssignGroupName.Length > 0 ) {
-												sCurrAG = sSrcAssignGroupName;
+											if( sSrcAssignGroupName.Length > 0 ) {
+												sCurrAG = sDestAssignGroupName;
 											}
 											else {
 												sCurrAG = srcCaAssign.AssignmentGroup.AssignmentGroup;
 											}
 											//flag to detect an assignment issue
 											
-											res = newCaAssign.CheckAssignmentArea(nDesttInspTypeKey, 0, sCurrAG, srcCaAssign.AssignmentArea, ref bAssignGrpChange );
+											res = newCaAssign.CheckAssignmentArea(nDestInspTypeKey, 0, sCurrAG, srcCaAssign.AssignmentArea, ref bAssignGrpChange );
 											
 											if( res.IsSuccess && !bAssignGrpChange) {
 												int nAppTypeKey = (int)GetStateValue( m_APTYPEKEY );
 												newCaAssign.CaseType.CaseTypeKey = nAppTypeKey;
-												newCaAssign.InspectionType.CaseInspTypeKey = nDesttInspTypeKey;
+												newCaAssign.InspectionType.CaseInspTypeKey = nDestInspTypeKey;
 												newCaAssign.AssignmentGroup.AssignmentGroup = sCurrAG;
 												newCaAssign.AssignmentGroup.LoadByKey();
 												newCaAssign.Inspector = srcCaAssign.Inspector;
