@@ -266,7 +266,7 @@ namespace Welririx.CDR.CodeEnforcement {
 				
 				if ( col != null ) {
 					// enable/disable Insp Types from state
-					bool bIsOK2EnableInspTypes = ( ( GetStateValue(m_ASSIGNGROUP).ToString().Length) > 0 );
+					bool bHasDestGroup = ( ( GetStateValue(m_ASSIGNGROUP).ToString().Length) > 0 );
 					
 					col.CaseType = nCaseTypeKey;
 					res = col.Load();
@@ -280,8 +280,8 @@ namespace Welririx.CDR.CodeEnforcement {
 							string desc = (inspType).Description;
 
 							int nCurrInspTypeKey = (int)GetStateValue( m_INSPTYPEKEY );
-							bool bDisableThisInspType = ( ( !bIsOK2EnableInspTypes ) && ( nCurrInspTypeKey != nKey ) );
-							if( bDisableThisInspType ) {
+							bool bEnableThisInspType = ( ( !bHasDestGroup ) && ( nCurrInspTypeKey != nKey ) );
+							if( bEnableThisInspType ) {
 								nodeID += "@Y";
 							}
 							else {
@@ -289,7 +289,7 @@ namespace Welririx.CDR.CodeEnforcement {
 							}
 							
 							TreeNodeWeb tninsp = new TreeNodeWeb(nodeID, code + " - " + desc );
-							if( bDisableThisInspType ) {
+							if( bEnableThisInspType ) {
 								tninsp.IconUrl = m_InspectionImageGoFile ;
 							}
 							else {
@@ -338,12 +338,12 @@ namespace Welririx.CDR.CodeEnforcement {
 								int nPos2 = sInspectionTypeNodeId.LastIndexOf("_");
 								int nInspTypeKey = (int)GetStateValue(m_INSPTYPEKEY);
 								string sAssignGrpName = GetStateValue( m_ASSIGNGROUP ).ToString();
-								string sOldAssignGrp = sInspectionTypeNodeId.Substring(5, ( nPos2 - nPos1 - 1 ) );
+								string sInspTypeKey = sInspectionTypeNodeId.Substring(5, ( nPos2 - nPos1 - 1 ) );
 								string sCaseTypeKey = sInspectionTypeNodeId.Substring( nPos2 + 1 ).Split( '@' )[0] ;
-								string nodeID = "AGRP_" + sAssignGroup + "_" + sOldAssignGrp + "_" + sCaseTypeKey;
+								string nodeID = "AGRP_" + sAssignGroup + "_" + sInspTypeKey + "_" + sCaseTypeKey;
 								// get the Inspection type key from the Node Id
-								bool bDisableThisGroup = ( bCanAddNode && ( ( sOldAssignGrp != nInspTypeKey.ToString() ) || ( sAssignGrpName != sAssignGroup ) ) ) ;
-								if( bDisableThisGroup ) {
+								bool bEnableThisGroup = ( bCanAddNode && ( ( sInspTypeKey != nInspTypeKey.ToString() ) || ( sAssignGrpName != sAssignGroup ) ) ) ;
+								if( bEnableThisGroup ) {
 									nodeID += "@Y";
 								}
 								else {
@@ -351,7 +351,7 @@ namespace Welririx.CDR.CodeEnforcement {
 								}
 
 								TreeNodeWeb tnInsp = new TreeNodeWeb(nodeID, sAssignGroup );
-								if( bDisableThisGroup ) {
+								if( bEnableThisGroup ) {
 									tnInsp.IconUrl = m_AssignmentGroupImageGoFile ;
 								}
 								else {
@@ -446,7 +446,7 @@ namespace Welririx.CDR.CodeEnforcement {
 									res = Result.Success ;
 									//clear the Col
 									// spin back through and add the assignments
-									bool bAssignGrpChange = false;
+									bool bAreaAssigned = false;
 									
 									colSrcCaAssigns.ClearAll();
 									
@@ -472,7 +472,7 @@ namespace Welririx.CDR.CodeEnforcement {
 										foreach( ICaseAssignment srcCaAssign in colSrcCaAssigns ) {
 											newCaAssign.ClearAll();
 											string sCurrAG = "" ;
-											bAssignGrpChange = false;
+											bAreaAssigned = false;
 											if( sSrcAssignGroupName.Length > 0 ) {
 												sCurrAG = sDestAssignGroupName;
 											}
@@ -481,9 +481,9 @@ namespace Welririx.CDR.CodeEnforcement {
 											}
 											//flag to detect an assignment issue
 											
-											res = newCaAssign.CheckAssignmentArea(nDestInspTypeKey, 0, sCurrAG, srcCaAssign.AssignmentArea, ref bAssignGrpChange );
+											res = newCaAssign.CheckAssignmentArea(nDestInspTypeKey, 0, sCurrAG, srcCaAssign.AssignmentArea, ref bAreaAssigned );
 											
-											if( res.IsSuccess && !bAssignGrpChange) {
+											if( res.IsSuccess && !bAreaAssigned) {
 												int nAppTypeKey = (int)GetStateValue( m_APTYPEKEY );
 												newCaAssign.CaseType.CaseTypeKey = nAppTypeKey;
 												newCaAssign.InspectionType.CaseInspTypeKey = nDestInspTypeKey;
@@ -493,7 +493,7 @@ namespace Welririx.CDR.CodeEnforcement {
 												newCaAssign.AssignmentArea = srcCaAssign.AssignmentArea;
 												res = newCaAssign.AddCaseAssignment();
 											}
-											else if( bAssignGrpChange ) {
+											else if( bAreaAssigned ) {
 												// error - found something unassignable
 												// continue processing
 											}
