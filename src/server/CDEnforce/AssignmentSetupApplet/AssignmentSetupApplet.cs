@@ -975,10 +975,10 @@ namespace Welririx.CDR.CodeEnforcement
 								int nApTypeIdx						= sInspectionTypeNodeId.IndexOf("_");
 								int nCaseInspTypeIdx				= sInspectionTypeNodeId.LastIndexOf("_");
 
-								string strApTypeKey					= sInspectionTypeNodeId.Substring(5,nCaseInspTypeIdx-nApTypeIdx-1);
-								string strInspTypeKey				= sInspectionTypeNodeId.Substring(nCaseInspTypeIdx+1);
+								string strInspTypeKey				= sInspectionTypeNodeId.Substring(5,nCaseInspTypeIdx-nApTypeIdx-1);
+								string strApTypeKey					= sInspectionTypeNodeId.Substring(nCaseInspTypeIdx+1);
 
-								string strNodeKey					= "AGRP_" + strAssignmentGroup + "_" + strApTypeKey + "_" + strInspTypeKey;
+								string strNodeKey					= "AGRP_" + strAssignmentGroup + "_" + strInspTypeKey + "_" + strApTypeKey;
 
 								TreeNodeWeb leaf					= new TreeNodeWeb(strNodeKey, strAssignmentGroup);
 								leaf.IconUrl						= m_AssignmentGroupImageFile;
