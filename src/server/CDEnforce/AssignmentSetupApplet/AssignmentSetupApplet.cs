@@ -57,7 +57,7 @@ namespace Welririx.CDR.CodeEnforcement
 		{
 			get
 			{
-				return ((Context)this.VContext).InstanceId + "_SOURCE";
+				return this.VContext.InstanceId + "_SOURCE";
 			}
 		}
 		protected override Welririx.Core.Result SetDefaultValues() 
@@ -141,7 +141,7 @@ namespace Welririx.CDR.CodeEnforcement
 
 		public Result ExpandRootNode()
 		{		
-			return PopulateAppTypeCategory(1, m_ROOT_ID);
+			return PopulateAppTypeCategory(m_ROOT_KEY, m_ROOT_ID);
 		}
 
 
@@ -636,7 +636,7 @@ namespace Welririx.CDR.CodeEnforcement
 				{
 					int nApTypeKey				= (int) this.GetStateValue(m_GET_APTYPE_KEY);
 					int nCaseInspTypeKey		= (int) this.GetStateValue(m_GET_INSPTYPE_KEY);
-					string strAssignmentGroup	= ((string) this.GetStateValue(m_GET_GROUP)).ToString();
+					string strAssignmentGroup	= (string) this.GetStateValue(m_GET_GROUP);
 
 					if (strAssignmentGroup.Length == 0)
 					{
@@ -928,8 +928,7 @@ namespace Welririx.CDR.CodeEnforcement
 							if (this.CurrentUser.HasAccess(3076)	&&
 								this.CurrentUser.HasAccess(3077))
 							{
-								MenuCommand getAssignments = null;
-								getAssignments = new MenuCommand("Get Assignments", "OnInspTypeGetAssignments");
+								MenuCommand getAssignments = new MenuCommand("Get Assignments", "OnInspTypeGetAssignments");
 								leaf.ContextMenu.Add(getAssignments);
 							}
 
@@ -958,7 +957,7 @@ namespace Welririx.CDR.CodeEnforcement
 					res = oAssignmentGroupCollection.Load();
 					if (res.IsSuccess && !res.IsNoDataFound) 
 					{
-						DateTime defaultDate = new DateTime(1,1,1);
+						DateTime defaultDate = DateTime.MinValue;
 						DateTime currentDate = DateTime.Now;
 
 						foreach (ICaseAssignmentGroup oAssignmentGroup in oAssignmentGroupCollection)
@@ -988,8 +987,7 @@ namespace Welririx.CDR.CodeEnforcement
 								if (this.CurrentUser.HasAccess(3076)	&&
 									this.CurrentUser.HasAccess(3077))
 								{
-									MenuCommand getAssignments = null;
-									getAssignments = new MenuCommand("Get Assignments", "OnGetAssignments");
+									MenuCommand getAssignments = new MenuCommand("Get Assignments", "OnGetAssignments");
 									leaf.ContextMenu.Add(getAssignments);
 								}
 

@@ -317,7 +317,7 @@ namespace Welririx.CDR.CodeEnforcement {
 						//since the list returned could be empty, we should only enable one inspection type
 						//so we need to know if we are in batch process.  If we are in batch process, all the items should be enabled
 						bool bCanAddNode = ( ( GetStateValue(m_ASSIGNGROUP).ToString().Length) > 0 );
-						DateTime minDate = new DateTime(1,1,1);
+						DateTime minDate = DateTime.MinValue;
 						DateTime now = DateTime.Now;
 
 						foreach (ICaseAssignmentGroup assignGrp in col) {
