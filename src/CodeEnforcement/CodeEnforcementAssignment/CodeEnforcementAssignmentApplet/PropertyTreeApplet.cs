@@ -114,7 +114,7 @@ namespace Welririx.CDR.CodeEnforcement
 					Hashtable oAssemblies = (Hashtable)GetStateValue(m_ASSEMBLES);
 					if (oAssemblies != null)
 						if (!oAssemblies.Contains(moniker.Assembly.FullName))
-							oAssemblies.Add(moniker.Assembly.FullName, (Assembly)moniker.Assembly);
+							oAssemblies.Add(moniker.Assembly.FullName, moniker.Assembly);
 					SaveStateValue(m_ASSEMBLES, oAssemblies);
 				}
 			}
@@ -125,7 +125,7 @@ namespace Welririx.CDR.CodeEnforcement
 			string sActionNodeId = tss.ActionNodeId;
 			if (sActionNodeId =="Root")
 			{
-				sActionNodeId = ((string)GetStateValue(m_ROOT_ID)).ToString();
+				sActionNodeId = (string)GetStateValue(m_ROOT_ID);
 			}
 			string sComponent = text;
 			string sParentComponentName =GetNodeName(sActionNodeId);
@@ -199,7 +199,7 @@ namespace Welririx.CDR.CodeEnforcement
 						{
 							Moniker moniker = null;
 							res = ServerApplication.GetMoniker("Welririx.Property.Address", false, out moniker);
-							if (res.IsSuccess && ((object)moniker != null))
+							if (res.IsSuccess && moniker != null)
 							{
 								res = ServerApplication.LoadMonikerAssembly(moniker); 
 								if (res.IsSuccess)
@@ -209,7 +209,7 @@ namespace Welririx.CDR.CodeEnforcement
 									Hashtable oAssemblies = (Hashtable)GetStateValue(m_ASSEMBLES);
 									if (oAssemblies != null)
 										if (!oAssemblies.Contains(addrType.Assembly.FullName))
-											oAssemblies.Add(addrType.Assembly.FullName, (Assembly)addrType.Assembly);
+											oAssemblies.Add(addrType.Assembly.FullName, addrType.Assembly);
 									SaveStateValue(m_ASSEMBLES, oAssemblies);
 								}
 							}
@@ -220,7 +220,7 @@ namespace Welririx.CDR.CodeEnforcement
 							Hashtable oAssemblies = (Hashtable)GetStateValue(m_ASSEMBLES);
 							if (oAssemblies != null)
 								if (!oAssemblies.Contains(pi.PropertyType.Assembly.FullName))
-									oAssemblies.Add(pi.PropertyType.Assembly.FullName, (Assembly)pi.PropertyType.Assembly);
+									oAssemblies.Add(pi.PropertyType.Assembly.FullName, pi.PropertyType.Assembly);
 							SaveStateValue(m_ASSEMBLES, oAssemblies);
 						}
 						if (res.HasFailed)
@@ -261,7 +261,7 @@ namespace Welririx.CDR.CodeEnforcement
 			string sName = "";
 			if (sNodeId == "Root")
 			{
-				sNodeId = ((string)GetStateValue(m_ROOT_ID)).ToString();
+				sNodeId = (string)GetStateValue(m_ROOT_ID);
 			}
 			if (sNodeId != null && sNodeId.Length > 0)
 			{
@@ -276,7 +276,7 @@ namespace Welririx.CDR.CodeEnforcement
 			string sType = "";
 			if (sNodeId == "Root")
 			{
-				sNodeId = ((string)GetStateValue(m_ROOT_ID)).ToString();
+				sNodeId = (string)GetStateValue(m_ROOT_ID);
 			}
 
 			if (sNodeId != null && sNodeId.Length > 0)

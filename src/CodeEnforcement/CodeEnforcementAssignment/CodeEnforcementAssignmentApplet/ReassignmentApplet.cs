@@ -100,10 +100,10 @@ namespace Welririx.CDR.CodeEnforcement
 							switch (sColumnBind)
 							{
 								case "Type Key":
-									sTypeKey = ((object)cell.Value).ToString();
+									sTypeKey = cell.Value.ToString();
 									break;
 								case "Assignment Group":
-									sAssignmentArea = ((object)cell.Value).ToString();
+									sAssignmentArea = cell.Value.ToString();
 									break;
 							}
 						}
@@ -166,7 +166,7 @@ namespace Welririx.CDR.CodeEnforcement
 						int iAssignmentKey;
 						foreach (GridState.GridRow row in grid.SelectedRows)
 						{
-							iAssignmentKey = Converter.CastToInt(((object)row.Cells.GetByInternalColumnID("AssignmentKey").Value).ToString());
+							iAssignmentKey = Converter.CastToInt(row.Cells.GetByInternalColumnID("AssignmentKey").Value.ToString());
 							aKeys.Add(iAssignmentKey); 			
 						}	
 						ICaseAssignment oCaseAssignment = (ICaseAssignment)NewComponent("Welririx.CDR.CodeEnforcement.CaseAssignment", CurrentUser);
@@ -203,7 +203,7 @@ namespace Welririx.CDR.CodeEnforcement
 					ArrayList aKeys = new ArrayList();
 					foreach (GridState.GridRow row in grid.SelectedRows)
 					{
-						aKeys.Add((int)Converter.CastToInt(((object)row.Cells.GetByInternalColumnID("AssignmentKey").Value).ToString()));
+						aKeys.Add(Converter.CastToInt(row.Cells.GetByInternalColumnID("AssignmentKey").Value.ToString()));
 						if (res.HasFailed)
 							break;
 					}
@@ -216,11 +216,11 @@ namespace Welririx.CDR.CodeEnforcement
 							switch(sType)
 							{
 								case "Inspector":
-									string sInspector = (string)objParams[0].ToString();
+									string sInspector = objParams[0].ToString();
 									res = oCaseAssignment.ReassignInspector(aKeys,sInspector);
 									break;
 								case "Assignment Area":
-									string sArea = (string)objParams[0].ToString();
+									string sArea = objParams[0].ToString();
 									res = oCaseAssignment.ReassignArea(aKeys,sArea);
 									break;
 								default:

@@ -276,8 +276,8 @@ namespace Welririx.CDR.CodeEnforcement {
 							int nKey = inspType.CaseInspTypeKey;
 							string nodeID = "INSP_" + nKey.ToString() + "_"	+ nCaseTypeKey.ToString();
 							
-							string code = (inspType).Code;
-							string desc = (inspType).Description;
+							string code = inspType.Code;
+							string desc = inspType.Description;
 
 							int nCurrInspTypeKey = (int)GetStateValue( m_INSPTYPEKEY );
 							bool bEnableThisInspType = ( ( !bHasDestGroup ) && ( nCurrInspTypeKey != nKey ) );
