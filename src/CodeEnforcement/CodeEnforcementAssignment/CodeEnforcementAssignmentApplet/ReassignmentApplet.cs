@@ -87,9 +87,9 @@ namespace Welririx.CDR.CodeEnforcement
 				if (grid != null && grid.SelectedRows.Count > 0)
 				{
 					string sColumnBind = "";
-					string sAssignmentArea = "";
+					string sAssignmentGroup = "";
 					string sTypeKey = "";
-					string s = "";
+					string sTypeGroup = "";
                     ArrayList sAssignment = new ArrayList();
 
 					foreach (GridState.GridRow row in grid.SelectedRows)
@@ -103,20 +103,20 @@ namespace Welririx.CDR.CodeEnforcement
 									sTypeKey = cell.Value.ToString();
 									break;
 								case "Assignment Group":
-									sAssignmentArea = cell.Value.ToString();
+									sAssignmentGroup = cell.Value.ToString();
 									break;
 							}
 						}
-						s = sTypeKey + "|-|" + sAssignmentArea;
+						sTypeGroup = sTypeKey + "|-|" + sAssignmentGroup;
 
-                        if (sAssignment.Contains(s))
+                        if (sAssignment.Contains(sTypeGroup))
                         {
                             NoDuplicateAssignmentArea = false;
                             break;
                         }
                         else
                         {
-                            sAssignment.Add(s);
+                            sAssignment.Add(sTypeGroup);
                         }
 					}
 
@@ -267,19 +267,19 @@ namespace Welririx.CDR.CodeEnforcement
                 ICaseAssignment oCaseAssignment = (ICaseAssignment)NewComponent("Welririx.CDR.CodeEnforcement.CaseAssignment", CurrentUser);
                 if (oCaseAssignment != null)
                 {
-                    string sMessage = "";
+                    string sTypeGroup = "";
                     int iSize = 0;
-                    int iCaseType = 0;
+                    int iInspType = 0;
                     string sGroup = "";
 
                     ArrayList sAssignment = (ArrayList)GetStateValue("AssignmentArray");
                     for (int i = 0; i < sAssignment.Count; i++)
                     {
-                        sMessage = sAssignment[i].ToString();
-                        iSize = sMessage.IndexOf("|-|");
-                        iCaseType = Converter.CastToInt(sMessage.Substring(0, iSize));
-                        sGroup = sMessage.Substring(iSize + 3);
-                        res = oCaseAssignment.CheckAssignmentArea(iCaseType, 0, sGroup, sArea, ref bUsed);
+                        sTypeGroup = sAssignment[i].ToString();
+                        iSize = sTypeGroup.IndexOf("|-|");
+                        iInspType = Converter.CastToInt(sTypeGroup.Substring(0, iSize));
+                        sGroup = sTypeGroup.Substring(iSize + 3);
+                        res = oCaseAssignment.CheckAssignmentArea(iInspType, 0, sGroup, sArea, ref bUsed);
                         if (res.IsSuccess)
                         {
                             if (bUsed)
