@@ -14,7 +14,7 @@ namespace Welririx.CDR.CodeEnforcement
 		private const string m_TREE_ID = "idPropertyTree";
 		private const string m_TypeDecorator = "-_-"; 
 		const string m_ROOT_COMPONENT = "RootComponentName";
-		const string m_ASSEMBLES = "Assembles";
+		const string m_ASSEMBLIES = "Assemblies";
 		const string m_ROOT_ID = "RootNodeId";
 		
 		protected override string PageUrl
@@ -28,14 +28,14 @@ namespace Welririx.CDR.CodeEnforcement
 		{
 			base.CleanUpStateSettings();
 			ClearStateValue(m_ROOT_COMPONENT);
-			ClearStateValue(m_ASSEMBLES);
+			ClearStateValue(m_ASSEMBLIES);
 			ClearStateValue(m_ROOT_ID);
 		}
 		public override Result InitView(object oRootComponentName)
 		{
 			SaveStateValue(m_ROOT_COMPONENT, oRootComponentName);
-			Hashtable oAssembles = new Hashtable();
-			SaveStateValue(m_ASSEMBLES, oAssembles);
+			Hashtable oAssemblies = new Hashtable();
+			SaveStateValue(m_ASSEMBLIES, oAssemblies);
 			return OpenModalWindow(PageUrl, 400, 536, "Object Property Tree");
 		}
 		protected override Result InitialLoad()
@@ -111,11 +111,11 @@ namespace Welririx.CDR.CodeEnforcement
 				}
 				if (res.IsSuccess)
 				{
-					Hashtable oAssemblies = (Hashtable)GetStateValue(m_ASSEMBLES);
+					Hashtable oAssemblies = (Hashtable)GetStateValue(m_ASSEMBLIES);
 					if (oAssemblies != null)
 						if (!oAssemblies.Contains(moniker.Assembly.FullName))
 							oAssemblies.Add(moniker.Assembly.FullName, moniker.Assembly);
-					SaveStateValue(m_ASSEMBLES, oAssemblies);
+					SaveStateValue(m_ASSEMBLIES, oAssemblies);
 				}
 			}
 			return res;
@@ -206,22 +206,22 @@ namespace Welririx.CDR.CodeEnforcement
 								{
 									Type addrType = moniker.Assembly.GetType(moniker.Namespace + "." + moniker.ClassName); 
 									res = AddTreeTypeNode(tss, pi.Name, addrType);
-									Hashtable oAssemblies = (Hashtable)GetStateValue(m_ASSEMBLES);
+									Hashtable oAssemblies = (Hashtable)GetStateValue(m_ASSEMBLIES);
 									if (oAssemblies != null)
 										if (!oAssemblies.Contains(addrType.Assembly.FullName))
 											oAssemblies.Add(addrType.Assembly.FullName, addrType.Assembly);
-									SaveStateValue(m_ASSEMBLES, oAssemblies);
+									SaveStateValue(m_ASSEMBLIES, oAssemblies);
 								}
 							}
 						}
 						else
 						{
 							res = AddTreeTypeNode(tss, pi.Name, pi.PropertyType);	
-							Hashtable oAssemblies = (Hashtable)GetStateValue(m_ASSEMBLES);
+							Hashtable oAssemblies = (Hashtable)GetStateValue(m_ASSEMBLIES);
 							if (oAssemblies != null)
 								if (!oAssemblies.Contains(pi.PropertyType.Assembly.FullName))
 									oAssemblies.Add(pi.PropertyType.Assembly.FullName, pi.PropertyType.Assembly);
-							SaveStateValue(m_ASSEMBLES, oAssemblies);
+							SaveStateValue(m_ASSEMBLIES, oAssemblies);
 						}
 						if (res.HasFailed)
 							break;
@@ -235,7 +235,7 @@ namespace Welririx.CDR.CodeEnforcement
 			t = Type.GetType(type);
 			if (t == null)
 			{
-				Hashtable oAssemblies = (Hashtable)GetStateValue(m_ASSEMBLES);
+				Hashtable oAssemblies = (Hashtable)GetStateValue(m_ASSEMBLIES);
 				IDictionaryEnumerator oEnum = oAssemblies.GetEnumerator();
 				while (oEnum.MoveNext())
 				{
