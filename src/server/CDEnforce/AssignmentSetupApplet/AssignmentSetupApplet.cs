@@ -293,13 +293,13 @@ namespace Welririx.CDR.CodeEnforcement
 				GridState.GridRow tempRow = (GridState.GridRow)enumAssign.Current;
 				string strAssignmentArea = tempRow.Cells["gcAssignmentArea"].Value.ToString();
 
-				ICaseAssignment col = (ICaseAssignment)this.NewComponent("Welririx.CDR.CodeEnforcement.CaseAssignment", CurrentUser);
-				if (col != null) 
+				ICaseAssignment assign = (ICaseAssignment)this.NewComponent("Welririx.CDR.CodeEnforcement.CaseAssignment", CurrentUser);
+				if (assign != null) 
 				{
 					int nCaseInspTypeKey = (int) this.GetStateValue(m_ASSIGN_INSPTYPE_KEY);
 					string strAssignmentGroup = (string) this.GetStateValue(m_ASSIGN_GROUP);
 
-					res = col.CheckAssignmentArea(nCaseInspTypeKey,0,strAssignmentGroup,strAssignmentArea, ref bAreaAssigned);
+					res = assign.CheckAssignmentArea(nCaseInspTypeKey,0,strAssignmentGroup,strAssignmentArea, ref bAreaAssigned);
 				}
 				if (res.IsSuccess && !bAreaAssigned)
 				{
@@ -337,14 +337,14 @@ namespace Welririx.CDR.CodeEnforcement
 				GridState.GridRow tempRow = (GridState.GridRow)enumAssign.Current;
 				string strAssignmentArea = tempRow.Cells["gcAssignmentArea"].Value.ToString();
 
-				ICaseAssignment col = (ICaseAssignment)this.NewComponent("Welririx.CDR.CodeEnforcement.CaseAssignment", CurrentUser);
-				if (col != null) 
+				ICaseAssignment assign = (ICaseAssignment)this.NewComponent("Welririx.CDR.CodeEnforcement.CaseAssignment", CurrentUser);
+				if (assign != null) 
 				{
 					int nCaseInspTypeKey = (int) this.GetStateValue(m_ASSIGN_INSPTYPE_KEY);
 					int nAssignmentKey = int.Parse(tempRow.Cells["gcAssignmentKey"].Value.ToString());
 					string strAssignmentGroup = (string) this.GetStateValue(m_ASSIGN_GROUP);
 
-					res = col.CheckAssignmentArea(nCaseInspTypeKey,nAssignmentKey,strAssignmentGroup,strAssignmentArea, ref bAreaAssigned);
+					res = assign.CheckAssignmentArea(nCaseInspTypeKey,nAssignmentKey,strAssignmentGroup,strAssignmentArea, ref bAreaAssigned);
 				}
 				if (res.IsSuccess && !bAreaAssigned)
 				{
@@ -375,16 +375,16 @@ namespace Welririx.CDR.CodeEnforcement
 			try 
 			{
 				int nAssignmentKey = Converter.CastToInt(grid.DeletedKeys[0].ToString());
-				ICaseAssignment col = (ICaseAssignment)this.NewComponent("Welririx.CDR.CodeEnforcement.CaseAssignment", CurrentUser);
+				ICaseAssignment assign = (ICaseAssignment)this.NewComponent("Welririx.CDR.CodeEnforcement.CaseAssignment", CurrentUser);
 
-				if (col != null) 
+				if (assign != null) 
 				{
-					col.AssignmentKey = nAssignmentKey;
+					assign.AssignmentKey = nAssignmentKey;
 
-					res = col.LoadByKey();
+					res = assign.LoadByKey();
 					if (res.IsSuccess && res.Code!=Result.NoDataFound.Code) 
 					{
-						res = col.DeleteCaseAssignment();
+						res = assign.DeleteCaseAssignment();
 						if (res.IsSuccess) 
 						{							
 							res = LoadAssignmentCollection();
@@ -675,8 +675,7 @@ namespace Welririx.CDR.CodeEnforcement
 			return CloseModalView("OnCloneTypeSelect", GetAssignedInspectorsApplet.DuplicateType.CANCEL);
 		}
 
-		public Result OnGetAssignments(	
-			)  
+		public Result OnGetAssignments()
 		{
 			Result res = Result.Success;
 
